@@ -55,11 +55,11 @@ public class AR18CharactorController : MonoBehaviour {
                 else
                 {
                     // Mirrored index for the other side. With 8 sprites, i=0 gives 5, and i=6
-                    // gives -1, which becomes 6.
+                    // gives -1, which becomes 7.
                     int x = spriteLength - 1 - (i + (spriteLength / 4));
                     if (x < 0)
                     {
-                        x = (spriteLength - 1 - (x * -1));
+                        x = (spriteLength - (x * -1));
                     }
                     ChangeSprite(spriteRotVal, (i * spriteRotVal), sprites[x]);
                 }
@@ -70,7 +70,8 @@ public class AR18CharactorController : MonoBehaviour {
             transform.LookAt(_vec);
             if (isAngleCheck == true)
             {
-                if(targetToFace.eulerAngles.x >= 50)
+                // Looking down reads 0 to 90 degrees; looking up reads 270 to 360.
+                if(targetToFace.eulerAngles.x >= 50 && targetToFace.eulerAngles.x <= 90)
                 {
                     if (isWarning == false) {
                         isWarning = true;

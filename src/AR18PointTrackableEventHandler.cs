@@ -38,20 +38,26 @@ public class AR18PointTrackableEventHandler : MonoBehaviour, ITrackableEventHand
 	}
 
 	public void OnTrackableStateChanged(TrackableBehaviour.Status previousStatus, TrackableBehaviour.Status newStatus) {
-		// EXTENDED_TRACKED counts as found, so the point request runs while the marker is out of
-		// view but still estimated.
+		// EXTENDED_TRACKED, the marker out of view but still estimated, counts as found.
 		if(newStatus == TrackableBehaviour.Status.DETECTED ||
            newStatus == TrackableBehaviour.Status.TRACKED ||
            newStatus == TrackableBehaviour.Status.EXTENDED_TRACKED) {
 			
-			// Each found transition starts a new request, so re-detecting the marker asks again;
+			// A change between found states, such as TRACKED to EXTENDED_TRACKED, is not a new find.
+			if(previousStatus == TrackableBehaviour.Status.DETECTED ||
+			   previousStatus == TrackableBehaviour.Status.TRACKED ||
+			   previousStatus == TrackableBehaviour.Status.EXTENDED_TRACKED) {
+				return;
+			}
+
+			// Each new find starts a new request, so re-detecting the marker after a loss asks again;
 			// the result decides the award, not this handler.
 			saveManager.GetPointASync(itemID, delegate(SDMPointResult result) {
 				Debug.logger.Log(LogType.Log, "get stat:" + result.status);
 
-				if(menuManager) {
+				if(menuManager && mTrackableBehaviour.CurrentStatus != TrackableBehaviour.Status.NOT_FOUND) {
 					// The menu is hidden only once a reply arrives, even when the reply is an
-					// error.
+					// error, and not when the marker was lost while waiting.
 					menuManager.HideMenu();
 				}
 

@@ -103,6 +103,13 @@ public class AR18StampTrackableEventHandler : MonoBehaviour, ITrackableEventHand
            newStatus == TrackableBehaviour.Status.TRACKED ||
            newStatus == TrackableBehaviour.Status.EXTENDED_TRACKED) {
 
+			// A change between found states, such as TRACKED to EXTENDED_TRACKED, is not a new find.
+			if(previousStatus == TrackableBehaviour.Status.DETECTED ||
+			   previousStatus == TrackableBehaviour.Status.TRACKED ||
+			   previousStatus == TrackableBehaviour.Status.EXTENDED_TRACKED) {
+				return;
+			}
+
 			Debug.Log("Trackable " + mTrackableBehaviour.TrackableName + " found");
 
 			//-------------------

@@ -31,11 +31,13 @@ public class Event2daysStampCellView : EnhancedScrollerCellView
         if(data.logoSprite)
         {
             logoImage.sprite = data.logoSprite;
+            logoImage.gameObject.SetActive(true);
             logoText.gameObject.SetActive(false);
         }
         else
         {
             logoText.text = data.logoStr;
+            logoText.gameObject.SetActive(true);
             logoImage.gameObject.SetActive(false);
         }
 

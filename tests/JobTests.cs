@@ -133,6 +133,7 @@ public class JobTests : IClassFixture<Server>
         Assert.Contains("day1 floor: A0 y=180", shown);
         Assert.Contains("change button", shown);
         Assert.Contains("day1 wall: B", Run("found chara; tap prev", save: save));
+        Assert.Contains("day1 wall: B7", Run("found chara; tap prev; camera 2.588 9.659 -10", save: save));
         Assert.Contains("day1 floor: A", Run("found chara; tap next; tap next", save: save));
     }
 
