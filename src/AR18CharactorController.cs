@@ -38,12 +38,12 @@ public class AR18CharactorController : MonoBehaviour {
             spriteRenderer.enabled = true;
         }
         // 注視点をプレイヤー座標に設定
-        Vector3 _vec = targetToFace.position;
+        Vector3 targetPos = targetToFace.position;
         if (isWall == true)
         {
-            _vec.z = transform.position.z;
+            targetPos.z = transform.position.z;
             // 自身をめて座標に向ける
-            transform.LookAt(_vec, Vector3.forward);
+            transform.LookAt(targetPos, Vector3.forward);
             // The bins are half-open and do not overlap, so at most one call sets the sprite.
             for (int i = 0; i < spriteLength; i++)
             {
@@ -56,18 +56,18 @@ public class AR18CharactorController : MonoBehaviour {
                 {
                     // Mirrored index for the other side. With 8 sprites, i=0 gives 5, and i=6
                     // gives -1, which becomes 7.
-                    int x = spriteLength - 1 - (i + (spriteLength / 4));
-                    if (x < 0)
+                    int spriteIndex = spriteLength - 1 - (i + (spriteLength / 4));
+                    if (spriteIndex < 0)
                     {
-                        x = (spriteLength - (x * -1));
+                        spriteIndex = spriteLength + spriteIndex;
                     }
-                    ChangeSprite(spriteRotVal, (i * spriteRotVal), sprites[x]);
+                    ChangeSprite(spriteRotVal, (i * spriteRotVal), sprites[spriteIndex]);
                 }
             }
         }
         else
         {
-            transform.LookAt(_vec);
+            transform.LookAt(targetPos);
             if (isAngleCheck == true)
             {
                 // Looking down reads 0 to 90 degrees; looking up reads 270 to 360.

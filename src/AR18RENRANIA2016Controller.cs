@@ -20,7 +20,7 @@ public class AR18RENRANIA2016Controller : MonoBehaviour, IAR18EventController
 
     int itemID;         // スタンプのアイテムID
     int eventID;        // スタンプのイベントID
-    string descText = string.Empty;     // スタンプのテキスト
+    string itemName = string.Empty;     // スタンプのテキスト
 
     // イベント日
     int eventYear = 2016;
@@ -48,7 +48,7 @@ public class AR18RENRANIA2016Controller : MonoBehaviour, IAR18EventController
         // must be present.
         itemID = trackable.itemID;
         eventID = trackable.eventID;
-        descText = trackable.itemName;
+        itemName = trackable.itemName;
 	}
 	
 	// Update is called once per frame
@@ -68,7 +68,7 @@ public class AR18RENRANIA2016Controller : MonoBehaviour, IAR18EventController
         if (isGet)
         {
             // 取得演出を表示
-            pointManager.ShowStampGetAnimation(descText);
+            pointManager.ShowStampGetAnimation(itemName);
 
             // イベント開催日ならセーブに反映する
             DateTime t = DateTime.Now;

@@ -24,22 +24,22 @@ public class InfoButton : MonoBehaviour {
     {
         parentInfoController = infoController;
 
-        string thisDate = string.Empty;
+        string titleStr = string.Empty;
         titleText.text = string.Empty;
 
         // With a date, the date sits on its own line above the title. Without one, the title is
         // aligned middle-left.
         if(infoData.date != string.Empty)
         {
-            thisDate = infoData.date + "\n";
+            titleStr = infoData.date + "\n";
         }
         else
         {
             titleText.alignment = TextAnchor.MiddleLeft;
         }
 
-        thisDate += infoData.title;
-        titleText.text = thisDate;
+        titleStr += infoData.title;
+        titleText.text = titleStr;
         openUrl = infoData.url;
     }
     
