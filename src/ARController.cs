@@ -35,19 +35,13 @@ public class ARController : MonoBehaviour
         renrania2016stampCount[0] = 0;
         renrania2016stampCount[1] = 0;
 
-        int cnt0 = 0;
-        int cnt1 = 0;
-
         // Item IDs 6 through 22, seventeen per day; this is the same range the character
         // controller counts.
         for(int i=6; i<23; ++i)
         {
-            if (saveManager.ExistsStampOrigin(1, saveManager.kSaveKeyPrefix_StampDay1 + i)) ++cnt0;
-            if (saveManager.ExistsStampOrigin(1, saveManager.kSaveKeyPrefix_StampDay2 + i)) ++cnt1;
+            if (saveManager.ExistsStampOrigin(1, saveManager.kSaveKeyPrefix_StampDay1 + i)) ++renrania2016stampCount[0];
+            if (saveManager.ExistsStampOrigin(1, saveManager.kSaveKeyPrefix_StampDay2 + i)) ++renrania2016stampCount[1];
         }
-        
-        renrania2016stampCount[0] = cnt0;
-        renrania2016stampCount[1] = cnt1;
     }
     
     // Use this for initialization

@@ -152,8 +152,7 @@ public class Event2daysStampController : MonoBehaviour, IEnhancedScrollerDelegat
     #region SCROLLER_METHODS
     public void OnBack()
     {
-        MenuManager manager = MenuManager.Instance;
-        manager.CloseScene();
+        MenuManager.Instance.CloseScene();
     }
 
     public int GetNumberOfCells(EnhancedScroller scroller)

@@ -48,8 +48,7 @@ public class InfoButton : MonoBehaviour {
         // An empty url makes the tap do nothing, not even the click sound.
         if (openUrl != string.Empty)
         {
-            MenuManager manager = MenuManager.Instance;
-            manager.GetComponent<AudioSource>().Play();
+            MenuManager.Instance.GetComponent<AudioSource>().Play();
 
             // Strings starting with "cmd" go to the owning InfoController instead of being opened
             // as a URL.

@@ -37,8 +37,7 @@ public class InfoCellView : EnhancedScrollerCellView {
         // An empty url means the tap is ignored and no sound plays.
         if(openUrl != string.Empty)
         {
-            MenuManager manager = MenuManager.Instance;
-            manager.GetComponent<AudioSource>().Play();
+            MenuManager.Instance.GetComponent<AudioSource>().Play();
 
             // The "cmd" prefix routes to InfoController.RunCommand; anything else is opened
             // through Application.OpenURL.
