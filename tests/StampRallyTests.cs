@@ -13,7 +13,7 @@ public sealed class Server : IDisposable
 
     public Server()
     {
-        int port = JobTests.FreePort();
+        int port = StampRallyTests.FreePort();
         Url = "http://127.0.0.1:" + port + "/";
         process = Process.Start(new ProcessStartInfo("dotnet", new[] { Path.Combine(AppContext.BaseDirectory, "GameServer.dll"), port.ToString() }) { RedirectStandardOutput = true })!;
         process.StandardOutput.ReadLine();
@@ -23,10 +23,10 @@ public sealed class Server : IDisposable
 }
 
 // Each test drives the start as a user would, with typed commands, and reads what the screen shows.
-public class JobTests : IClassFixture<Server>
+public class StampRallyTests : IClassFixture<Server>
 {
     readonly string url;
-    public JobTests(Server server) { url = server.Url; }
+    public StampRallyTests(Server server) { url = server.Url; }
 
     public static int FreePort()
     {
